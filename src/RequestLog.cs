@@ -61,9 +61,9 @@ namespace ZalviRo
 			try
 			{
 				System.Web.HttpRequest Request = System.Web.HttpContext.Current.Request;
-				// Uses REMOTE_ADDR whenever the forwarded header is not exactly empty, including
-				// when it is missing; for example, a null header still selects REMOTE_ADDR.
-				result = Request.ServerVariables["HTTP_X_FORWARDED_FOR"] != "" ? Request.ServerVariables["REMOTE_ADDR"] : Request.ServerVariables["HTTP_X_FORWARDED_FOR"];
+				// Uses the forwarded address when a proxy sent one, REMOTE_ADDR when the header is
+				// empty; a missing header falls through to UserHostAddress below.
+				result = Request.ServerVariables["HTTP_X_FORWARDED_FOR"] == "" ? Request.ServerVariables["REMOTE_ADDR"] : Request.ServerVariables["HTTP_X_FORWARDED_FOR"];
 				if(string.IsNullOrEmpty(result))
 					result=Request.UserHostAddress;
 			}
