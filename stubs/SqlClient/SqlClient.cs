@@ -146,7 +146,7 @@ namespace System.Data.SqlClient
 
 		IDbConnection IDbCommand.Connection
 		{
-			get { return Connection.Sqlite; }
+			get { throw new NotSupportedException(); }
 			set { throw new NotSupportedException(); }
 		}
 
