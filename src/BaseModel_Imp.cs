@@ -172,9 +172,17 @@ namespace ZalviRo
                 _op_flag = 4;              
             }
            
-            // The reader is opened with CloseConnection, and Assem_Model closes it only when a row
-            // is found.
-            Assem_Model(ExecuteRdQuery(), obj);
+            // The reader is opened with CloseConnection, and is closed here whether or not
+            // Assem_Model found a row.
+            SqlDataReader reader = ExecuteRdQuery();
+            try
+            {
+                Assem_Model(reader, obj);
+            }
+            finally
+            {
+                reader.Close();
+            }
 
         }
 

@@ -49,9 +49,11 @@ namespace ZalviRo
 				_sqlCon.Open();						//打开数据库链接
 				return _sqlCon;
 			}
-			catch(Exception ex)
+			catch(Exception)
 			{
-				throw ex;
+				// A connection that failed to open is released, and the error keeps its stack trace.
+				if(_sqlCon!=null)_sqlCon.Dispose();
+				throw;
 			}
 		}
 

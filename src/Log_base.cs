@@ -146,7 +146,7 @@ namespace ZalviRo
 				{
 					tmpObj=(Log_base)obj;
 					// When no row matches, the model keeps its defaults and the reader is left
-					// open here.
+					// open here for getModel to close.
 					if(reader.Read())
 					{
 					if(!reader.IsDBNull(0))tmpObj._id=reader.GetInt32(0);
@@ -192,12 +192,11 @@ namespace ZalviRo
 					break;
 				case 5://query a resultset
 					_strSql="SELECT * FROM dbo.T_LOG  WHERE DR =1 ";
-					// Paging applies ROW_NUMBER over all rows before the DR filter, so pages can
-					// hold fewer rows than END - START + 1.
+					// Paging numbers the active rows only, so pages agree with the count.
 					if(rownumEnd>0)
 					{
 					// Sorted newest first by ID; sortNo starts at 1.
-					_strSql = "SELECT * FROM (SELECT *, ROW_NUMBER() OVER (ORDER BY ID DESC) as sortNo FROM dbo.T_LOG )AS SORTEDTB WHERE DR =1 AND sortNo BETWEEN @START AND @END";
+					_strSql = "SELECT * FROM (SELECT *, ROW_NUMBER() OVER (ORDER BY ID DESC) as sortNo FROM dbo.T_LOG WHERE DR =1 )AS SORTEDTB WHERE sortNo BETWEEN @START AND @END";
 					}
 					break;
 				case 7://query actived resultset

@@ -45,8 +45,8 @@ namespace ZalviRo
 			clientInfor.Append("Version = " + clientBrowser.Version + "<br>"); //浏览器的版本号
 			clientInfor.Append("Platform = " + clientBrowser.Platform + "<br>"); //浏览器的平台
 			clientInfor.Append("UserAgent = " + HttpContext.Current.Request.UserAgent + "<br>");
-			// This fails when the request sends no languages, because UserLanguages is then null.
-			clientInfor.Append("UserLanguages = " + HttpContext.Current.Request.UserLanguages[0].ToString() + "<br>");	
+			// A request that sends no languages has no UserLanguages, and none is written.
+			clientInfor.Append("UserLanguages = " + (HttpContext.Current.Request.UserLanguages == null ? "" : HttpContext.Current.Request.UserLanguages[0].ToString()) + "<br>");	
 
 			return clientInfor ;
 		}
@@ -82,14 +82,13 @@ namespace ZalviRo
 		{
 			//--step1: 记录执行的SQL语句
 			_obj.log_sql = cmd.CommandText;
+			_obj.log_parameters = string.Empty;
 			for(int i=0;i<cmd.Parameters.Count;i++)
 			{
-				// Each value is prefixed with "<Split>", and values accumulate across calls on the
-				// same instance.
+				// Each value is prefixed with "<Split>"; only this command's values are kept.
 				_obj.log_parameters = _obj.log_parameters + "<Split>" + ((SqlParameter)cmd.Parameters[i]).Value; 
 			}
-			// This inserts a new row each call, and the shared _obj keeps its earlier log_sql and
-			// parameters.
+			// This inserts a new row each call, with this command's SQL and parameters.
 			_obj.Add();			//--记录到数据库里去
 		}
 

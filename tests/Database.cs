@@ -2,6 +2,8 @@ extern alias Backend;
 using System;
 using System.Configuration;
 using System.IO;
+using System.Linq;
+using Mono.Unix;
 using Backend::System.Data.SqlClient;
 using Backend::ZalviRo;
 using Xunit;
@@ -50,6 +52,15 @@ public class Database
 	public static bool IsOnline(int empid)
 	{
 		return Convert.ToBoolean(Run("SELECT EM_ISONLINE FROM T_EMPLOYEE WHERE ID = @p0", empid));
+	}
+
+	/// <summary>
+	/// How many handles this process holds on the database file: one for each connection left open.
+	/// </summary>
+	public static int OpenHandles()
+	{
+		string file=Path.GetFullPath("backend-tests.db");
+		return Directory.GetFileSystemEntries("/proc/self/fd").Count(fd => UnixPath.TryReadLink(fd)==file);
 	}
 
 	/// <summary>

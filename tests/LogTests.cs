@@ -2,6 +2,8 @@ extern alias Backend;
 using System;
 using System.Configuration;
 using System.Data;
+using System.Linq;
+using System.Reflection;
 using Backend::System.Data.SqlClient;
 using Backend::ZalviRo;
 using Xunit;
@@ -69,6 +71,10 @@ public class LogTests
 			new object[] { log.log_empid, log.log_account, log.log_sessionid, log.log_page, log.log_method, log.log_sql, log.log_parameters, log.log_exception, log.log_clientip, log.log_browseinfo, log.dr, log.operater });
 		Assert.Equal(new DateTime(2026, 12, 13, 18, 37, 50).ToString(), log.create_time);
 		Assert.Equal(new DateTime(2026, 12, 14, 8, 0, 0).ToString(), log.lastmodified);
+
+		int open=Database.OpenHandles();
+		Assert.Equal("", new Log(log.ID+1000).log_account);
+		Assert.Equal(open, Database.OpenHandles());
 	}
 
 	[Fact]
@@ -111,6 +117,19 @@ public class LogTests
 			Assert.True(Holds(ds, active.ID));
 			Assert.False(Holds(ds, inactive.ID));
 		}
+	}
+
+	[Fact]
+	public void PagesNumberActiveRowsOnly()
+	{
+		int older=NewLog(true).ID;
+		int newer=NewLog(true).ID;
+		NewLog(false);
+		Log log=new Log();
+		object imp=typeof(BaseModel).GetField("model_imp", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(log);
+		imp.GetType().GetProperty("rownumStart", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(imp, 1);
+		imp.GetType().GetProperty("rownumEnd", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(imp, 2);
+		Assert.Equal(new[] { newer, older }, log.Query().Tables[0].Rows.Cast<DataRow>().Select(row => Convert.ToInt32(row["ID"])));
 	}
 
 	[Fact]

@@ -21,6 +21,7 @@ public class RequestLogTests
 	{
 		private readonly string _forwardedFor;
 		private readonly byte[] _form;
+		public string Language="de-DE,en;q=0.5";
 
 		public Request(string forwardedFor, string form) : base("/", Environment.CurrentDirectory, "page.aspx", "", new StringWriter())
 		{
@@ -43,7 +44,7 @@ public class RequestLogTests
 			switch(index)
 			{
 				case HeaderUserAgent: return "Mozilla/5.0 (X11; Linux x86_64; rv:120.0) Gecko/20100101 Firefox/120.0";
-				case HeaderAcceptLanguage: return "de-DE,en;q=0.5";
+				case HeaderAcceptLanguage: return Language;
 				case HeaderContentType: return _form==null ? null : "application/x-www-form-urlencoded";
 				case HeaderContentLength: return _form==null ? null : _form.Length.ToString();
 			}
@@ -106,6 +107,12 @@ public class RequestLogTests
 		Assert.Contains("19201080", log.log_browseinfo);
 		Assert.Contains("UserAgent = Mozilla/5.0 (X11; Linux x86_64; rv:120.0) Gecko/20100101 Firefox/120.0<br>", log.log_browseinfo);
 		Assert.Contains("UserLanguages = de-DE<br>", log.log_browseinfo);
+
+		Begin(new Request(null, null) { Language=null }, null, null);
+		requestLog=new RequestLog();
+		requestLog.LoginLog("bob", "login ok");
+		requestLog.RequestPageLog();
+		Assert.Contains("UserLanguages = <br>", Database.LastLog().log_browseinfo);
 	}
 
 	[Fact]
@@ -115,10 +122,16 @@ public class RequestLogTests
 		SqlCommand cmd=new SqlCommand("SELECT * FROM T_LOG WHERE ID = @ID AND LOG_ACCOUNT = @ACCOUNT", null);
 		cmd.Parameters.AddWithValue("@ID", 5);
 		cmd.Parameters.AddWithValue("@ACCOUNT", "bob");
-		new RequestLog().RecordLog(cmd);
+		RequestLog requestLog=new RequestLog();
+		requestLog.RecordLog(cmd);
 		Log log=Database.LastLog();
 		Assert.Equal("SELECT * FROM T_LOG WHERE ID = @ID AND LOG_ACCOUNT = @ACCOUNT", log.log_sql);
 		Assert.Equal("<Split>5<Split>bob", log.log_parameters);
+
+		SqlCommand next=new SqlCommand("SELECT * FROM T_LOG WHERE ID = @ID", null);
+		next.Parameters.AddWithValue("@ID", 6);
+		requestLog.RecordLog(next);
+		Assert.Equal("<Split>6", Database.LastLog().log_parameters);
 	}
 
 	[Fact]

@@ -32,6 +32,11 @@ namespace System.Data.SqlClient
 		{
 			Sqlite.Close();
 		}
+
+		public void Dispose()
+		{
+			Sqlite.Dispose();
+		}
 	}
 
 	/// <summary>
