@@ -22,7 +22,7 @@ namespace ZalviRo
 		public BaseModel()
 		{
 			//get Model_Imp obj
-			getImp();;
+			getImp();
 
 		}
 
@@ -139,8 +139,7 @@ namespace ZalviRo
 		{
 		 	// Every model gets Log_Imp unless a subclass overrides this; it is called from the
 		 	// constructor, before subclass fields initialise.
-		 	Log_Imp imp=new Log_Imp();
-			model_imp=imp;
+			model_imp=new Log_Imp();
 		}
 	}
 }

@@ -271,7 +271,7 @@ namespace ZalviRo
             }
             finally
             {
-                if (execution != null) ((IDisposable)execution).Dispose();
+                execution.Dispose();
             }
         }
 

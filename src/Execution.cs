@@ -128,10 +128,7 @@ namespace ZalviRo
                 //return the primary key value
                 this._sqlCmd.CommandText+="; select scope_identity() as [scope_identity]";
                 // A NULL identity converts to 0.
-                int scopeIdentity=
-                    Convert.ToInt32(this._sqlCmd.ExecuteScalar());
-
-                return scopeIdentity;
+                return Convert.ToInt32(this._sqlCmd.ExecuteScalar());
             }
             catch(Exception ex)
             {

@@ -61,8 +61,7 @@ namespace ZalviRo
 
 		protected override void getImp()
 		{
-			Log_Imp imp=new Log_Imp();
-			model_imp=imp;
+			model_imp=new Log_Imp();
 		}
 
 	}

@@ -12,8 +12,7 @@ namespace ZalviRo
             // The base switch runs first; a custom flag then overwrites CommandText.
             base.CmdPrepare(sqlCmd);
 			Log tmpObj=(Log)modelObj;
-			int custOperFlag=_cust_op_flag;
-			switch(custOperFlag)
+			switch(_cust_op_flag)
 			{
 					//logTimeOut,logOut
 									case 100:

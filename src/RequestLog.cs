@@ -168,7 +168,7 @@ namespace ZalviRo
 				// A missing session user is stored as -1; a missing session throws and leaves the
 				// remaining fields empty.
 				_obj.log_empid = (HttpContext.Current.Session["CurrentUserId"]==null?-1:Convert.ToInt32(HttpContext.Current.Session["CurrentUserId"].ToString()));
-				_obj.log_page = HttpContext.Current.Request.AppRelativeCurrentExecutionFilePath + "" + HttpContext.Current.Request.Url.Query;			
+				_obj.log_page = HttpContext.Current.Request.AppRelativeCurrentExecutionFilePath + HttpContext.Current.Request.Url.Query;			
 				_obj.log_sessionid = HttpContext.Current.Session.SessionID;
 				_obj.log_account = HttpContext.Current.Session["CurrentUserAccount"]==null?string.Empty:HttpContext.Current.Session["CurrentUserAccount"].ToString();	
 			}
