@@ -171,7 +171,7 @@ namespace ZalviRo
 				}
 			}
 
-		protected override void CmdPrepare(SqlCommand oraCmd)
+		protected override void CmdPrepare(SqlCommand sqlCmd)
 		{
 			Log_base tmpObj=(Log_base)modelObj;
 			switch(_op_flag)
@@ -214,12 +214,12 @@ namespace ZalviRo
 
 			// When no case matches, _strSql keeps its value from the previous call on this
 			// instance.
-			oraCmd.CommandText=_strSql;
+			sqlCmd.CommandText=_strSql;
 			// Parameters are added only for the flags that fillParameters recognises.
-			fillParameters(oraCmd,tmpObj);
+			fillParameters(sqlCmd,tmpObj);
 		}
 
-		private void fillParameters(SqlCommand oraCmd,Log_base tmpObj)
+		private void fillParameters(SqlCommand sqlCmd,Log_base tmpObj)
 		{
 			switch(_op_flag)
 			{
@@ -227,13 +227,13 @@ namespace ZalviRo
 					case 4://Select
 						case 8:
 						// Flag 8 also adds @ID, although its MAX query has no such placeholder.
-						oraCmd.Parameters.AddWithValue("@ID", tmpObj.ID);
+						sqlCmd.Parameters.AddWithValue("@ID", tmpObj.ID);
 						break;
 					case 5:
 					if(rownumEnd>0)
 					{
-					oraCmd.Parameters.AddWithValue("@START", _rownumStart);
-					oraCmd.Parameters.AddWithValue("@END", _rownumEnd);
+					sqlCmd.Parameters.AddWithValue("@START", _rownumStart);
+					sqlCmd.Parameters.AddWithValue("@END", _rownumEnd);
 					}
 					break;
 					// Flags 0 and 7 take no parameters and return before the add/update block.
@@ -245,22 +245,22 @@ namespace ZalviRo
 			if(_op_flag==2 || _op_flag==1)
 			{
 				// @ID is added for insert too, where the INSERT text does not use it.
-				oraCmd.Parameters.AddWithValue("@ID", VerifyDbnull(tmpObj._id));    
-				oraCmd.Parameters.AddWithValue("@LOG_EMPID", VerifyDbnull(tmpObj._log_empid));    
-				oraCmd.Parameters.AddWithValue("@LOG_ACCOUNT", VerifyDbnull(tmpObj._log_account));    
-				oraCmd.Parameters.AddWithValue("@LOG_SESSIONID", VerifyDbnull(tmpObj._log_sessionid));    
-				oraCmd.Parameters.AddWithValue("@LOG_PAGE", VerifyDbnull(tmpObj._log_page));    
-				oraCmd.Parameters.AddWithValue("@LOG_METHOD", VerifyDbnull(tmpObj._log_method));    
-				oraCmd.Parameters.AddWithValue("@LOG_SQL", VerifyDbnull(tmpObj._log_sql));    
-				oraCmd.Parameters.AddWithValue("@LOG_PARAMETERS", VerifyDbnull(tmpObj._log_parameters));    
-				oraCmd.Parameters.AddWithValue("@LOG_EXCEPTION", VerifyDbnull(tmpObj._log_exception));    
-				oraCmd.Parameters.AddWithValue("@LOG_CLIENTIP", VerifyDbnull(tmpObj._log_clientip));    
-				oraCmd.Parameters.AddWithValue("@LOG_BROWSEINFO", VerifyDbnull(tmpObj._log_browseinfo));    
-				oraCmd.Parameters.AddWithValue("@DR", VerifyDbnull(tmpObj._dr));    
-				oraCmd.Parameters.AddWithValue("@OPERATER", VerifyDbnull(tmpObj._operater));    
+				sqlCmd.Parameters.AddWithValue("@ID", VerifyDbnull(tmpObj._id));    
+				sqlCmd.Parameters.AddWithValue("@LOG_EMPID", VerifyDbnull(tmpObj._log_empid));    
+				sqlCmd.Parameters.AddWithValue("@LOG_ACCOUNT", VerifyDbnull(tmpObj._log_account));    
+				sqlCmd.Parameters.AddWithValue("@LOG_SESSIONID", VerifyDbnull(tmpObj._log_sessionid));    
+				sqlCmd.Parameters.AddWithValue("@LOG_PAGE", VerifyDbnull(tmpObj._log_page));    
+				sqlCmd.Parameters.AddWithValue("@LOG_METHOD", VerifyDbnull(tmpObj._log_method));    
+				sqlCmd.Parameters.AddWithValue("@LOG_SQL", VerifyDbnull(tmpObj._log_sql));    
+				sqlCmd.Parameters.AddWithValue("@LOG_PARAMETERS", VerifyDbnull(tmpObj._log_parameters));    
+				sqlCmd.Parameters.AddWithValue("@LOG_EXCEPTION", VerifyDbnull(tmpObj._log_exception));    
+				sqlCmd.Parameters.AddWithValue("@LOG_CLIENTIP", VerifyDbnull(tmpObj._log_clientip));    
+				sqlCmd.Parameters.AddWithValue("@LOG_BROWSEINFO", VerifyDbnull(tmpObj._log_browseinfo));    
+				sqlCmd.Parameters.AddWithValue("@DR", VerifyDbnull(tmpObj._dr));    
+				sqlCmd.Parameters.AddWithValue("@OPERATER", VerifyDbnull(tmpObj._operater));    
 				// An empty create or modify time is sent as NULL.
-				oraCmd.Parameters.AddWithValue("@CREATE_TIME", VerifyDbnull(tmpObj._create_time));    
-				oraCmd.Parameters.AddWithValue("@LASTMODIFIED", VerifyDbnull(tmpObj._lastmodified));    
+				sqlCmd.Parameters.AddWithValue("@CREATE_TIME", VerifyDbnull(tmpObj._create_time));    
+				sqlCmd.Parameters.AddWithValue("@LASTMODIFIED", VerifyDbnull(tmpObj._lastmodified));    
 			}
 		}
 	}
