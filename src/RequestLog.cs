@@ -80,7 +80,7 @@ namespace ZalviRo
 		/// <param name="cmd"></param>
 		public void RecordLog(IDbCommand cmd)
 		{
-			//--step1: 记录执行的SQL语句
+			//--记录执行的SQL语句
 			_obj.log_sql = cmd.CommandText;
 			_obj.log_parameters = string.Empty;
 			for(int i=0;i<cmd.Parameters.Count;i++)
@@ -97,7 +97,7 @@ namespace ZalviRo
 		/// </summary>
 		public void RequestPageLog()
 		{
-			//--step3: 记录到数据库里去
+			//--记录到数据库里去
 			_obj.Add();
 		}
 
